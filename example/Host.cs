@@ -38,7 +38,7 @@ namespace Example
 			Player.IsWalking = false;
 			Press(camo, Keys.ControlKey, Keys.Space);
 			FramesUntil(camo, Ready);
-			Console.WriteLine("The enemy was told: " + string.Join("; ", Enemy.TasksGiven.Distinct()));
+			Console.WriteLine("The enemy was first told: " + string.Join("; ", Enemy.TasksGiven.Distinct().Take(5)));
 			Console.WriteLine("The civilian was told: " + string.Join("; ", Civilian.TasksGiven.Distinct()));
 		}
 
