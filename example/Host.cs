@@ -103,7 +103,8 @@ namespace Example
 		}
 
 		/// <summary>
-		/// Runs frames until the text is shown, 3000 at most; returns how many ran.
+		/// Forgets the texts shown so far, then runs frames until the text is shown, 3000 at most;
+		/// returns how many ran.
 		/// </summary>
 		public static int FramesUntil(Script script, string text)
 		{

@@ -80,7 +80,6 @@ namespace GTA
 	{
 		public float Speed { get; set; }
 		public Model Model { get; set; }
-
 		public bool IsStopped { get; set; }
 	}
 
