@@ -125,12 +125,14 @@ namespace OpticalCamouflage
 			WalkThroughWallsKey = settings.GetValue("Walk Through Walls", "Keyboard Key Toggle", Keys.L);
 			ShowTimers = settings.GetValue("Debug", "Show Timers", false);
 			IsModToggled = settings.GetValue("mivevio mods", "Is Optical Camouflage on?", false);
-			RechargeTimer = BurnoutRechargeTime;
+			if (!HadBurnout)
+				RechargeTimer = BurnoutRechargeTime;
 			// If Max Stealth Time was lowered in the ini, a timer left above the new limit is
-			// reset. Otherwise the burnout checks, which look for exact values, would never match.
+			// reset, or during a cooldown moved to the new burnout value. Otherwise the burnout
+			// checks, which look for exact values, would never match.
 			if (StealthTimer > MaxStealthTime + 1)
 			{
-				StealthTimer = 0;
+				StealthTimer = HadBurnout ? MaxStealthTime + 1 : 0;
 			}
 		}
         void OnTick(object sender, EventArgs e)
@@ -183,7 +185,7 @@ namespace OpticalCamouflage
 					DriversDontSeeYouTimer = 0;
 				}
 
-				if (StealthTimer == MaxStealthTime)
+				if (StealthTimer == MaxStealthTime && Invisibletoggle && !player.IsStopped)
 				{
 					UI.Notify("~r~Optical Camo needs to cool down!");
 				}
@@ -217,7 +219,7 @@ namespace OpticalCamouflage
 				}
 				// The overheat warning fires exactly once, 120 moving ticks before the limit. That
 				// is the same point where the alpha flicker begins.
-				if (StealthTimer == (MaxStealthTime - 120))
+				if (StealthTimer == (MaxStealthTime - 120) && Invisibletoggle && !player.IsStopped)
 				{
 					UI.Notify("~y~Optical Camo overheating!");
 					if (OverheatFX)
@@ -321,12 +323,12 @@ namespace OpticalCamouflage
 						Game.MaxWantedLevel = 0;
 					if (TrailFX)
 					{
-						// RayFXTrail starts a fresh set of looped effects on every tick that
-						// passes this check. The whole set is removed only when the player stands
-						// still.
+						// RayFXTrail starts one set of looped effects when the player starts
+						// moving. The set is removed when the player stands still.
 						if (player.IsWalking || player.IsRunning || player.IsSprinting || player.IsInMeleeCombat || !player.IsStopped)
 						{
-							RayFXTrail();
+							if (TrailList.Count == 0)
+								RayFXTrail();
 						}
 						else
 						{
@@ -394,19 +396,20 @@ namespace OpticalCamouflage
 					if (!Function.Call<bool>(Hash.GET_PED_STEALTH_MOVEMENT, player) && StealthMovementOnly)
 					{
 						Invisibletoggle = !Invisibletoggle;
+						PedsReactTimer = 0;
 					}
 					// GetLastWeaponImpactCoords can return a zero vector before an impact
 					// registers. TryAgain keeps this retrying on later ticks until
 					// BulletImpactCoord sees a real impact, or until more than 5 moving ticks pass
-					// without a new retry.
+					// after the last shot.
 					if (isPlayerShooting() || TryAgain)
 					{
 						TryAgain = true;
 						BulletImpactCoord();
-						ShotFrameTimer = StealthTimer;
 					}
 					if (isPlayerShooting())
 					{
+						ShotFrameTimer = StealthTimer;
 						// For 5 seconds after a shot, NearbyPedsTasks tracks the player's exact
 						// position instead of the drifting guess.
 						LastShotTimer = (Game.GameTime + 5000);
@@ -579,11 +582,9 @@ namespace OpticalCamouflage
 					{
 						PlayerLastPosition = player.Position;
 					}
-					else
+					else if (i == 0)
 					{
-						// Drifts the guess forward and right by the offset. This happens once per
-						// ped in the world, so with many peds the guess can move far from the
-						// player in a single run.
+						// Drifts the guess forward and right by the offset, once per run.
 						PlayerLastPosition = (PlayerLastPosition) + (player.ForwardVector * (float)RandomPositionRange) + (player.RightVector * (float)RandomPositionRange);
 					}
 					if ((peds[i] != player))

@@ -89,11 +89,15 @@ namespace OpticalCamouflage.Tests
 			Host.Frames(camo, 1);
 			Assert.Equal(255, Host.Player.Alpha);
 
+			Host.Frames(camo, 500);
+			File.WriteAllText(Ini, "[Settings]\nMax Stealth Time = 500\n");
 			Toggle(camo);
 			Assert.Contains("~b~Optical Camo still cooling down!", UI.Texts);
 			Host.Frames(camo, 1);
 			Assert.Equal(255, Host.Player.Alpha);
-			Assert.InRange(Host.FramesUntil(camo, "~g~Optical Camo ready!"), 1, 1000);
+			// The refused toggle, with a lowered limit, neither restarts nor stops the cooldown, nor replays its smoke.
+			Assert.InRange(Host.FramesUntil(camo, "~g~Optical Camo ready!"), 490, 500);
+			Assert.Equal(2, Count(Hash.START_PARTICLE_FX_NON_LOOPED_ON_ENTITY));
 			Toggle(camo);
 			Assert.Contains("Optical Camo: ~g~On~g~", UI.Texts);
 		}
@@ -112,7 +116,8 @@ namespace OpticalCamouflage.Tests
 			// Past 50 ticks the guess drifts away from the player.
 			Host.Frames(camo, 130);
 			Assert.StartsWith("RunTo", Host.Enemy.TasksGiven.Last());
-			Assert.NotEqual("RunTo (0, 0, 0), False", Host.Enemy.TasksGiven.Last());
+			// Six runs in the second window, each drifting the guess 2 to 6 units a side.
+			Assert.InRange(float.Parse(Host.Enemy.TasksGiven.Last().Substring(7).Split(',')[0]), 12f, 36f);
 
 			Toggle(camo);
 			Host.Frames(camo, 29);
@@ -177,7 +182,8 @@ namespace OpticalCamouflage.Tests
 			Toggle(camo);
 			Host.Player.IsStopped = false;
 			Function.Calls.Clear();
-			Host.Frames(camo, 1);
+			// One trail a bone, however many ticks the player moves.
+			Host.Frames(camo, 3);
 			Assert.Equal(6, Count(Hash.START_PARTICLE_FX_LOOPED_ON_PED_BONE));
 			Host.Player.IsStopped = true;
 			Host.Frames(camo, 1);
@@ -224,6 +230,22 @@ namespace OpticalCamouflage.Tests
 			Assert.DoesNotContain("Optical Camo: ~r~Off~r~", UI.Texts);
 			Host.Press(camo, Keys.ControlKey, Keys.Enter);
 			Assert.Contains("Optical Camo: ~r~Off~r~", UI.Texts);
+
+			// Stealth Movement Only: leaving stealth movement switches off and restores perception.
+			File.WriteAllText(Ini, "[HARDCORE SETTINGS]\nStealth Movement Only = true\n");
+			bool stealth = true;
+			Func<Hash, object[], object> answer = Function.Answer;
+			Function.Answer = (hash, arguments) => hash == Hash.GET_PED_STEALTH_MOVEMENT ? stealth : answer(hash, arguments);
+			Host.Frames(camo, 40);
+			Host.Press(camo, Keys.ControlKey, Keys.Enter);
+			Assert.True(Called(Hash.SET_PED_STEALTH_MOVEMENT, Host.Player, 1));
+			Host.Frames(camo, 40);
+			Assert.Equal(0, Game.MaxWantedLevel);
+			stealth = false;
+			Function.Calls.Clear();
+			Host.Frames(camo, 31);
+			Assert.Equal(5, Game.MaxWantedLevel);
+			Assert.True(Called(Hash.SET_PED_SEEING_RANGE, Host.Enemy, 1f));
 		}
 
 		[Fact]
