@@ -585,7 +585,7 @@ namespace OpticalCamouflage
 					else if (i == 0)
 					{
 						// Drifts the guess forward and right by the offset, once per run.
-						PlayerLastPosition = (PlayerLastPosition) + (player.ForwardVector * (float)RandomPositionRange) + (player.RightVector * (float)RandomPositionRange);
+						PlayerLastPosition = PlayerLastPosition + (player.ForwardVector * RandomPositionRange) + (player.RightVector * RandomPositionRange);
 					}
 					if ((peds[i] != player))
 					{
@@ -673,7 +673,7 @@ namespace OpticalCamouflage
 											{
 												// Peds that are too far away are sent to a point 15
 												// units behind the guess.
-												peds[i].Task.RunTo(PlayerLastPosition - (player.ForwardVector * (float)15), false);
+												peds[i].Task.RunTo(PlayerLastPosition - (player.ForwardVector * 15f), false);
 												peds[i].AlwaysKeepTask = true;
 											}
 										}
@@ -688,7 +688,7 @@ namespace OpticalCamouflage
 										else
 										{
 
-											peds[i].Task.RunTo(player.Position - (player.ForwardVector * (float)15), false);
+											peds[i].Task.RunTo(player.Position - (player.ForwardVector * 15f), false);
 											peds[i].AlwaysKeepTask = true;
 										}
 									}
@@ -740,7 +740,7 @@ namespace OpticalCamouflage
 										}
 										else
 										{
-											peds[i].Task.RunTo(PlayerLastPosition - (player.ForwardVector * (float)15), false);
+											peds[i].Task.RunTo(PlayerLastPosition - (player.ForwardVector * 15f), false);
 										}
 										peds[i].AlwaysKeepTask = true;
 									}
