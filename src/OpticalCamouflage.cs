@@ -41,7 +41,6 @@ namespace OpticalCamouflage
 			Army = 29
 		}
 
-		int rInt;
 		bool Invisibletoggle = false;
 		Ped player;
 		bool ShowTimers;
@@ -571,8 +570,7 @@ namespace OpticalCamouflage
 				for (int i = 0; i < peds.Length; i++)
 				{
 					// A new offset from 2 to 6 is drawn for each ped in the list.
-					rInt = r.Next(2, 7);
-					RandomPositionRange = rInt;
+					RandomPositionRange = r.Next(2, 7);
 
 					if (Game.GameTime < LastShotTimer)
 					{
