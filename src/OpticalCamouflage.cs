@@ -143,9 +143,10 @@ namespace OpticalCamouflage
 
 			if (player.IsAlive)
 			{
-				// Counts ticks since the last toggle or reset. Later code acts on exact values: 20
+				// Counts ticks since the last toggle or reset. Later code acts on its values: 20
 				// makes facing peds flee while invisible, 30 restores perception after the camo
-				// turns off, and below 5 or 50 it forces an exact position.
+				// turns off, below 5 the wanted level comes back after switching off, and below 50
+				// the search uses the exact position.
 				PedsReactTimer++;
 				if (Game.CurrentInputMode == InputMode.GamePad)
 				{
@@ -254,8 +255,8 @@ namespace OpticalCamouflage
 					if (!player.IsStopped)
 						StealthTimer++;
 					// Flicker schedule for Max 1000. Up to 880, alpha is 50. From 881 to 900 it is
-					// 90, then 50, then 90 from 921 to 940, then 200, and from 981 on it is 50. In
-					// that last band PedsReactTimer is also held at 0.
+					// 90, then 50, then 90 from 921 to 940, then 50, then 200 from 961 to 980, and
+					// from 981 on it is 50. In that last band PedsReactTimer is also held at 0.
 					if (StealthTimer > MaxStealthTime)
 					{
 						//Do nothing
