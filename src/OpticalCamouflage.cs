@@ -12,7 +12,7 @@ namespace OpticalCamouflage
     {
         /// <summary>
         /// One generator shared by all instances; NearbyPedsTasks draws a new search offset from it
-        /// for every ped on every run.
+        /// on every run.
         /// </summary>
         private static readonly Random r = new Random();
         /// <summary>
@@ -566,26 +566,26 @@ namespace OpticalCamouflage
 		{
 			// Goes over every ped in the world, not only nearby ones.
 			Ped[] peds = GTA.World.GetAllPeds();
+			// A new offset from 2 to 6 is drawn once per run.
+			RandomPositionRange = r.Next(2, 7);
+
+			if (Game.GameTime < LastShotTimer)
+			{
+				PlayerLastPosition = player.Position;
+			}
+			else if (PedsReactTimer < 50)
+			{
+				PlayerLastPosition = player.Position;
+			}
+			else
+			{
+				// Drifts the guess forward and right by the offset, once per run.
+				PlayerLastPosition = PlayerLastPosition + (player.ForwardVector * RandomPositionRange) + (player.RightVector * RandomPositionRange);
+			}
 			if (peds != null)
 			{
 				for (int i = 0; i < peds.Length; i++)
 				{
-					// A new offset from 2 to 6 is drawn for each ped in the list.
-					RandomPositionRange = r.Next(2, 7);
-
-					if (Game.GameTime < LastShotTimer)
-					{
-						PlayerLastPosition = player.Position;
-					}
-					else if (PedsReactTimer < 50)
-					{
-						PlayerLastPosition = player.Position;
-					}
-					else if (i == 0)
-					{
-						// Drifts the guess forward and right by the offset, once per run.
-						PlayerLastPosition = PlayerLastPosition + (player.ForwardVector * RandomPositionRange) + (player.RightVector * RandomPositionRange);
-					}
 					if ((peds[i] != player))
 					{
 						if (player.RelationshipGroup != peds[i].RelationshipGroup)
